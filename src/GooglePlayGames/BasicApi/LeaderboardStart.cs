@@ -1,0 +1,11 @@
+namespace GooglePlayGames.BasicApi
+{
+    /// <summary>
+    /// Values start at 1, so the default 0 names no member.
+    /// </summary>
+    public enum LeaderboardStart
+    {
+        TopScores = 1,
+        PlayerCentered = 2
+    }
+}
