@@ -1,8 +1,5 @@
 using System;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Nearby;
-using GooglePlayGames.BasicApi.Video;
-using GooglePlayGames.Native.PInvoke;
 using UnityEngine;
 
 namespace GooglePlayGames

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Nearby;
 using GooglePlayGames.BasicApi.Multiplayer;
 
 namespace Rhombus
