@@ -315,15 +315,15 @@ namespace Rhombus {
                         // parse here.
                         DateTime lastMoveDateTimeDt = DateTime.Parse(save.lastMoveDateTime);
                         TimeSpan timespan = DateTime.Now - lastMoveDateTimeDt;
-                        // Later checks take precedence: hours overwrite days. For example, 2 days
-                        // 3 hours gives TotalHours 51 and shows "51 Hour(s)". 45 minutes stays "45
+                        // Later checks take precedence: days overwrite hours. For example, 2 days
+                        // 3 hours shows "2 Day(s)", 5 hours "5 Hour(s)". 45 minutes stays "45
                         // Minute(s)".
                         string diff = Mathf.FloorToInt((int)timespan.TotalMinutes) + " Minute(s)";
-                        if (Mathf.FloorToInt((int)timespan.TotalDays) > 0) {
-                            diff = Mathf.FloorToInt((int)timespan.TotalDays) + " Day(s)";
-                        }
                         if (Mathf.FloorToInt((int)timespan.TotalHours) > 0) {
                             diff = Mathf.FloorToInt((int)timespan.TotalHours) + " Hour(s)";
+                        }
+                        if (Mathf.FloorToInt((int)timespan.TotalDays) > 0) {
+                            diff = Mathf.FloorToInt((int)timespan.TotalDays) + " Day(s)";
                         }
                         matctText += "Time past: " + diff;
                     } else {

@@ -92,7 +92,7 @@ namespace Rhombus {
                     saveGame.blackFinishCounter == 10 && saveGame.white != match.SelfParticipantId) {
                     // self user = white player steps has been 10
 
-                    saveGame.winner = match.Self.Player.id;
+                    saveGame.winner = match.SelfParticipantId;
 
                     // win achievement logic on user level
                     outcome.SetParticipantResult (match.SelfParticipantId,
@@ -110,7 +110,7 @@ namespace Rhombus {
                     saveGame.whiteFinishCounter == 10 && saveGame.white != match.SelfParticipantId) {
                     // opponent user = white player steps has been 10
 
-                    saveGame.winner = opponent.Player.id;
+                    saveGame.winner = opponent.ParticipantId;
 
                     // loss achievement logic on user level
                     outcome.SetParticipantResult (opponent.ParticipantId,

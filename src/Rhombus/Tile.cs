@@ -56,7 +56,7 @@ namespace Rhombus
             if (selectedPawn == null || occupideTile)
                 return;
 
-            string prevTileName = selectedPawn.tile.name;
+            Tile prevTile = selectedPawn.tile;
             // Occupancy is cleared on the old tile while selectedPawn.tile still points to it.
             selectedPawn.tile.occupideTile = false;
             occupideTile = true;
@@ -102,11 +102,11 @@ namespace Rhombus
                 if (selectedPawn.isOnEndTile)
                 {
                     selectedPawn.isOnEndTile = false;
-                    if (selectedPawn.tile.isWhiteFinish && selectedPawn.name == "white")
+                    if (prevTile.isWhiteFinish && selectedPawn.name == "white")
                     {
                         GameController.loadGame.whiteFinishCounter--;
                     }
-                    if (selectedPawn.tile.isBlackFinish && selectedPawn.name == "black")
+                    if (prevTile.isBlackFinish && selectedPawn.name == "black")
                     {
                         GameController.loadGame.blackFinishCounter--;
                     }
@@ -136,6 +136,8 @@ namespace Rhombus
                     }
 
                     GameController.loadGame.lastMoveDateTime = DateTime.Now.ToString();
+                    // Recounts the finish counters from the board and ends the game at ten.
+                    GameController.Instance.UpdatePawns();
 
                     // The win/lose panel is shown only after DoTurn reports success.
                     GoogleController.matchController.DoTurn(GameController.match, GameController.loadGame,
