@@ -49,9 +49,13 @@ namespace Rhombus.Tests
             Call<bool>(done => bob.Authenticate(done, false));
         }
 
+        /// <summary>
+        /// A script that threw fails the test too.
+        /// </summary>
         public void Dispose()
         {
             Directory.Delete(store, true);
+            Assert.Empty(Engine.Errors);
         }
 
         protected static int Scene
