@@ -31,6 +31,21 @@ namespace Rhombus.Tests
         }
     }
 
+    public class InviteControllerTests : GameTest
+    {
+        [Fact]
+        public void InvitationsKeepShowingOnceTheInvitersPictureIsCached()
+        {
+            Start();
+            for (int i = 0; i < 3; i++)
+            {
+                TurnBasedMatch match = Call<TurnBasedMatch>(done => bob.TurnBased.CreateWithInvitationScreen(1, 1, 0, (success, created) => done(created)));
+                RunUntil(() => Active("Invite_" + match.MatchId) != null);
+                Tap("Decline");
+            }
+        }
+    }
+
     public class SwipeDetectorTests
     {
         [Theory]

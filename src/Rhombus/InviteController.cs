@@ -186,6 +186,10 @@ namespace Rhombus {
                         GameManager.googleController.cacheImages.Add (invitation.Inviter.Player.id,
                             invitation.Inviter.Player.image);
                     }
+                } else {
+                    // A cached picture still waits a frame, as above: a check that ended inside
+                    // StartCoroutine would have invitationsCoroutine set after its reset below.
+                    yield return null;
                 }
 
                 action.Invoke (true);
