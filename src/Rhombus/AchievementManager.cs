@@ -11,26 +11,17 @@ namespace Rhombus
     {
         public void DoIncreaseWinning(TurnBasedMatch match)
         {
-            SaveProgressCloud progress = GameManager.googleController.saveProgressCloud;
-            if (progress.doneMatches.Contains(match.MatchId))
-            {
-                return;
-            }
-
-            progress.doneMatches.Add(match.MatchId);
-            progress.winCount++;
-            progress.totalWinCount++;
-            progress.loseCount = 0;
-
-            IncrementAchievement(GPGSIds.achievement_winning_games);
-            IncrementAchievement(GPGSIds.achievement_game_master);
-            IncrementAchievement(GPGSIds.achievement_grand_game_master);
-
-            GameManager.googleController.ReadWriteProgress();
+            Credit(match, true, GPGSIds.achievement_winning_games, GPGSIds.achievement_game_master,
+                GPGSIds.achievement_grand_game_master);
         }
 
         public void DoIncreaseLossing(TurnBasedMatch match)
         {
+            Credit(match, false, GPGSIds.achievement_losing, GPGSIds.achievement_perfect_loser);
+        }
+
+        private void Credit(TurnBasedMatch match, bool won, params string[] achievementIds)
+        {
             SaveProgressCloud progress = GameManager.googleController.saveProgressCloud;
             if (progress.doneMatches.Contains(match.MatchId))
             {
@@ -38,20 +29,26 @@ namespace Rhombus
             }
 
             progress.doneMatches.Add(match.MatchId);
-            progress.loseCount++;
-            progress.totalLoseCount++;
-            progress.winCount = 0;
+            if (won)
+            {
+                progress.winCount++;
+                progress.totalWinCount++;
+                progress.loseCount = 0;
+            }
+            else
+            {
+                progress.loseCount++;
+                progress.totalLoseCount++;
+                progress.winCount = 0;
+            }
 
-            IncrementAchievement(GPGSIds.achievement_losing);
-            IncrementAchievement(GPGSIds.achievement_perfect_loser);
+            // One step each; the step totals are the service's.
+            foreach (string achievementId in achievementIds)
+            {
+                PlayGamesPlatform.Instance.IncrementAchievement(achievementId, 1, (bool success) => { });
+            }
 
             GameManager.googleController.ReadWriteProgress();
-        }
-
-        // One step each; the step totals are the service's.
-        private void IncrementAchievement(string achievementId)
-        {
-            PlayGamesPlatform.Instance.IncrementAchievement(achievementId, 1, (bool success) => { });
         }
     }
 }
