@@ -38,6 +38,7 @@ namespace Rhombus.Tests
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     if (!field.IsLiteral && !field.IsInitOnly)
                         field.SetValue(null, field.FieldType == typeof(Dictionary<string, SaveGame>) ? new Dictionary<string, SaveGame>() : null);
+            typeof(PlayGamesPlatform).GetProperty("Instance").SetValue(null, null);
             PlayGamesSettings.Store = store;
             PlayGamesSettings.PlayerId = "ann";
             PlayGamesSettings.DisplayName = "Ann";
@@ -101,12 +102,12 @@ namespace Rhombus.Tests
 
         /// <summary>
         /// Starts the game at scene 0 and signs Ann in; a returning Ann (with a shield in her cloud
-        /// progress) reaches the inbox, a new one the shield creator.
+        /// progress, or the given progress) reaches the inbox, a new one the shield creator.
         /// </summary>
-        protected void Start(bool returning = true)
+        protected void Start(bool returning = true, SaveProgressCloud progress = null)
         {
             if (returning)
-                WriteProgress(new SaveProgressCloud { playerShield = new PlayerShield() });
+                WriteProgress(progress ?? new SaveProgressCloud { playerShield = new PlayerShield() });
             SceneManager.LoadScene(0);
             RunUntil(() => Scene == (returning ? 2 : 4));
             Frames(2);
@@ -149,15 +150,15 @@ namespace Rhombus.Tests
         }
 
         /// <summary>
-        /// Bob creates a match with Ann (she has signed in before), takes the first turn as white
-        /// with the given save (none: no turn) and, with accept, Ann's device accepts it.
+        /// Bob creates a match with Ann (she has signed in before) and takes the first turn as
+        /// white, with the given save or his pawns as they start, which sends Ann the invitation;
+        /// with accept, Ann's device accepts it.
         /// </summary>
         protected TurnBasedMatch BobStarts(Func<TurnBasedMatch, SaveGame> firstSave = null, bool accept = true)
         {
             Call<bool>(done => annDevice.Authenticate(done, false));
             TurnBasedMatch match = Call<TurnBasedMatch>(done => bob.TurnBased.CreateWithInvitationScreen(1, 1, 0, (success, created) => done(created)));
-            if (firstSave != null)
-                BobTurn(match, firstSave(match));
+            BobTurn(match, firstSave == null ? BobsSave(match, "black") : firstSave(match));
             if (accept)
                 Call<TurnBasedMatch>(done => annDevice.TurnBased.AcceptInvitation(match.MatchId, (success, accepted) => done(accepted)));
             return BobsMatch(match.MatchId);
@@ -166,6 +167,15 @@ namespace Rhombus.Tests
         protected TurnBasedMatch BobsMatch(string matchId)
         {
             return Call<TurnBasedMatch[]>(done => bob.TurnBased.GetAllMatches(done)).Single(m => m.MatchId == matchId);
+        }
+
+        /// <summary>
+        /// Ann's other device passes the turn back to Bob with the match's data as it is.
+        /// </summary>
+        protected void AnnDevicePasses(string matchId)
+        {
+            TurnBasedMatch match = Call<TurnBasedMatch[]>(done => annDevice.TurnBased.GetAllMatches(done)).Single(m => m.MatchId == matchId);
+            Assert.True(Call<bool>(done => annDevice.TurnBased.TakeTurn(match, match.Data, Util.GetOpponent(match).ParticipantId, done)));
         }
 
         /// <summary>
@@ -191,17 +201,24 @@ namespace Rhombus.Tests
                 for (int row = 0; row < 8; row++)
                     for (int column = 0; column < 8; column++)
                         if (colour == "white" ? row + column <= 3 : row + column >= 11)
-                            save.pawns.Add(new savePawn(colour, TileName(row, column), null, false));
+                            save.pawns.Add(new savePawn(colour, (char)('A' + row) + (column + 1).ToString(), null, false));
+            for (int i = 0; i < save.pawns.Count; i++)
+                Place(save, i, save.pawns[i].tile);
             foreach ((int pawn, string tile) in moved)
-                save.pawns[pawn].tile = tile;
-            foreach (savePawn pawn in save.pawns)
-                pawn.position = new Vector3((pawn.tile[1] - '1') * 100 + 50, -(pawn.tile[0] - 'A') * 100 - 50, 0).ToString();
+                Place(save, pawn, tile);
             return save;
         }
 
-        protected static string TileName(int row, int column)
+        /// <summary>
+        /// Puts the pawns from index first on the tiles (space-separated), at the tiles' positions.
+        /// </summary>
+        protected static void Place(SaveGame save, int first, string tiles)
         {
-            return (char)('A' + row) + (column + 1).ToString();
+            foreach (string tile in tiles.Split(' '))
+            {
+                save.pawns[first].tile = tile;
+                save.pawns[first++].position = new Vector3((tile[1] - '1') * 100 + 50, -(tile[0] - 'A') * 100 - 50, 0).ToString();
+            }
         }
 
         protected static GameObject Active(string name, int number = 1)

@@ -39,7 +39,7 @@ namespace Rhombus.Tests
             Start();
             for (int i = 0; i < 3; i++)
             {
-                TurnBasedMatch match = Call<TurnBasedMatch>(done => bob.TurnBased.CreateWithInvitationScreen(1, 1, 0, (success, created) => done(created)));
+                TurnBasedMatch match = BobStarts(accept: false);
                 RunUntil(() => Active("Invite_" + match.MatchId) != null);
                 Tap("Decline");
             }

@@ -89,7 +89,7 @@ namespace Rhombus.Tests
                 return Scene == 4;
             });
             Assert.Contains(3, scenes);
-            TurnBasedMatch match = BobStarts(m => BobsSave(m, "black"));
+            TurnBasedMatch match = BobStarts();
             TurnBasedMatch invitation = BobStarts(accept: false);
 
             GameManager.LoadScene("Inbox");

@@ -54,10 +54,11 @@ namespace GooglePlayGames
             Matches.Where(m => m.Of(playerId)?.Status == ParticipantStatus.Joined);
 
         /// <summary>
-        /// Active matches the account is invited to.
+        /// Active matches the account is invited to; as on the service, an invitation is sent
+        /// once the creator has taken the first turn.
         /// </summary>
         public IEnumerable<MatchRecord> Invited(string playerId) =>
-            Matches.Where(m => m.Status == MatchStatus.Active && m.Of(playerId)?.Status == ParticipantStatus.Invited);
+            Matches.Where(m => m.Status == MatchStatus.Active && m.Turns > 0 && m.Of(playerId)?.Status == ParticipantStatus.Invited);
     }
 
     internal static class PlayGamesStore
