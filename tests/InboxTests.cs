@@ -80,6 +80,17 @@ namespace Rhombus.Tests
         }
 
         [Fact]
+        public void InfoOnARowWithoutDataShowsItsSummary()
+        {
+            AnnDeviceStarts();
+            Start();
+
+            Tap("Info");
+
+            Assert.Contains("Turn(s): 0", TextOf("Details"));
+        }
+
+        [Fact]
         public void InboxWithoutMatchesShowsTheNoGamesPanel()
         {
             Start();

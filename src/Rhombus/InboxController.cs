@@ -46,8 +46,8 @@ namespace Rhombus {
                 // Sibling index 0 moves the updated match to the top of the list.
                 btn.SetSiblingIndex(0);
                 // GetMatchText returns the row summary and the info-panel details joined by '~'.
-                // Without save data there is no '~', so allText has one element and the info
-                // button's allText[1] would be out of range.
+                // Without save data there is no '~', so allText has one element, which the info
+                // button shows.
                 string[] allText = GetMatchText(match).Split('~');
                 // A status other than MyTurn, TheirTurn or Complete (for example Invited) leaves
                 // the row's previous colour unchanged.
@@ -73,7 +73,7 @@ namespace Rhombus {
                 infoButton.onClick.AddListener(() => {
                     // Indexing cacheImages throws if no image has been cached for this MatchId.
                     gameInfoPanel.GetComponentInChildren<RawImage>().texture = GameManager.googleController.cacheImages[match.MatchId];
-                    gameInfoPanel.GetComponentInChildren<Text>().text = allText[1];
+                    gameInfoPanel.GetComponentInChildren<Text>().text = allText[allText.Length - 1];
                     gameInfoPanel.gameObject.SetActive(true);
                     btn.GetComponentInChildren<ButtonDrag>().CloseButton();
                 });
@@ -236,7 +236,7 @@ namespace Rhombus {
             // are not refreshed until UpdateInbox runs.
             infoButton.onClick.AddListener(() => {
                 gameInfoPanel.GetComponentInChildren<RawImage>().texture = GameManager.googleController.cacheImages[match.MatchId];
-                gameInfoPanel.GetComponentInChildren<Text>().text = allText[1];
+                gameInfoPanel.GetComponentInChildren<Text>().text = allText[allText.Length - 1];
                 gameInfoPanel.gameObject.SetActive(true);
                 clone.GetComponentInChildren<ButtonDrag>().CloseButton();
             });
