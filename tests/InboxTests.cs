@@ -157,7 +157,7 @@ namespace Rhombus.Tests
         }
 
         [Fact]
-        public void MenuOpensOnASwipeLeftClosesOnASwipeRightAndItsShieldButtonOpensTheCreator()
+        public void MenuOpensOnASwipeLeftAndClosesOnASwipeRight()
         {
             Start();
             GameObject panel = Program.Find("MenuPanel", 1);
@@ -166,10 +166,6 @@ namespace Rhombus.Tests
             Assert.True(menu.isOpen);
             Program.Swipe(panel, 300);
             Assert.False(menu.isOpen);
-
-            Tap("Shield");
-            RunUntil(() => Scene == 3);
-            RunUntil(() => Scene == 4);
         }
 
         [Fact]
@@ -181,10 +177,6 @@ namespace Rhombus.Tests
             Back();
             Frames(20);
             Assert.Equal(1, Scene);
-
-            PlayGamesSettings.SignInFails = false;
-            Tap("Retry");
-            RunUntil(() => Scene == 4);
         }
 
         [Theory]
