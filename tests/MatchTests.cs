@@ -128,6 +128,26 @@ namespace Rhombus.Tests
         }
 
         [Fact]
+        public void AFinishedMatchArrivingInAnotherSceneIsCreditedThere()
+        {
+            TurnBasedMatch bobs = BobStarts();
+            AnnDevicePasses(bobs.MatchId);
+            Start();
+            Tap("Shield");
+            RunUntil(() => Scene == 4);
+            SaveGame save = BobsSave(bobs, "white");
+            save.gameEnded = true;
+            save.whiteFinishCounter = 10;
+
+            Finish(bobs, save, false);
+            Frames(10);
+
+            Assert.Equal(1, Google.saveProgressCloud.totalLoseCount);
+            Assert.Contains(bobs.MatchId, Google.saveProgressCloud.doneMatches);
+            Assert.Equal(new[] { 1, 1 }, Steps(GPGSIds.achievement_losing, GPGSIds.achievement_perfect_loser));
+        }
+
+        [Fact]
         public void MovingAPawnOffItsFinishLowersItsCounter()
         {
             TurnBasedMatch bobs = FirstMove();
