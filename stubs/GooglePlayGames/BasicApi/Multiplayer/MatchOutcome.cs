@@ -10,11 +10,8 @@ namespace GooglePlayGames.BasicApi.Multiplayer
     {
         public enum ParticipantResult
         {
-            Unset,
-            None,
             Win,
-            Loss,
-            Tie
+            Loss
         }
 
         internal readonly Dictionary<string, ParticipantResult> Results = new Dictionary<string, ParticipantResult>();

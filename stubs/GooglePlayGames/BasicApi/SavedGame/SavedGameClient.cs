@@ -12,8 +12,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     {
         private class Metadata : ISavedGameMetadata
         {
-            public bool IsOpen { get; set; }
-
             public string Filename { get; set; }
         }
 
@@ -31,7 +29,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
             ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             Access(filename, null);
-            Metadata metadata = new Metadata { IsOpen = true, Filename = filename };
+            Metadata metadata = new Metadata { Filename = filename };
             PlayGamesHelper.Queue(() => callback(SavedGameRequestStatus.Success, metadata));
         }
 
@@ -45,8 +43,8 @@ namespace GooglePlayGames.BasicApi.SavedGame
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
             Access(metadata.Filename, data);
-            Metadata closed = new Metadata { IsOpen = false, Filename = metadata.Filename };
-            PlayGamesHelper.Queue(() => callback(SavedGameRequestStatus.Success, closed));
+            Metadata committed = new Metadata { Filename = metadata.Filename };
+            PlayGamesHelper.Queue(() => callback(SavedGameRequestStatus.Success, committed));
         }
 
         /// <summary>

@@ -2,22 +2,19 @@
 namespace GooglePlayGames.BasicApi.SavedGame
 {
     /// <summary>
-    /// A saved game handle: open after Open, closed after CommitUpdate.
+    /// A saved game handle, from Open or CommitUpdate.
     /// </summary>
     public interface ISavedGameMetadata
     {
-        bool IsOpen { get; }
-
         string Filename { get; }
     }
 
+    /// <summary>
+    /// The stand-in's requests always succeed.
+    /// </summary>
     public enum SavedGameRequestStatus
     {
-        Success = 1,
-        TimeoutError = -1,
-        InternalError = -2,
-        AuthenticationError = -3,
-        BadInputError = -4
+        Success = 1
     }
 
     /// <summary>
@@ -25,9 +22,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
     /// </summary>
     public enum ConflictResolutionStrategy
     {
-        UseLongestPlaytime,
-        UseOriginal,
-        UseUnmerged
+        UseLongestPlaytime
     }
 
     /// <summary>
