@@ -142,7 +142,7 @@ namespace GooglePlayGames
                 return;
             List<TurnBasedMatch> matches = null;
             List<Invitation> invitations = null;
-            PlayGamesStore.Update(state =>
+            PlayGamesStore.Read(state =>
             {
                 matches = state.Joined(PlayerId).Where(m => !Seen.TryGetValue(m.Id, out int v) || v != m.Version)
                     .Select(m => { Seen[m.Id] = m.Version; return PlayGamesStore.ToMatch(m, PlayerId); }).ToList();

@@ -75,6 +75,19 @@ namespace GooglePlayGames
         /// </summary>
         public static T Update<T>(Func<StoreState, T> change)
         {
+            return Access(change, true);
+        }
+
+        /// <summary>
+        /// Reads the state under the same lock and leaves the file as it is.
+        /// </summary>
+        public static T Read<T>(Func<StoreState, T> query)
+        {
+            return Access(query, false);
+        }
+
+        private static T Access<T>(Func<StoreState, T> use, bool write)
+        {
             Directory.CreateDirectory(PlayGamesSettings.Store);
             string path = Path.Combine(PlayGamesSettings.Store, "state.json");
             for (int attempt = 0; ; attempt++)
@@ -84,10 +97,13 @@ namespace GooglePlayGames
                     using (FileStream file = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
                     {
                         StoreState state = file.Length == 0 ? new StoreState() : JsonSerializer.Deserialize<StoreState>(file, Options);
-                        T result = change(state);
-                        file.Position = 0;
-                        file.SetLength(0);
-                        JsonSerializer.Serialize(file, state, Options);
+                        T result = use(state);
+                        if (write)
+                        {
+                            file.Position = 0;
+                            file.SetLength(0);
+                            JsonSerializer.Serialize(file, state, Options);
+                        }
                         return result;
                     }
                 }

@@ -121,14 +121,14 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         /// </summary>
         public void GetAllMatches(Action<TurnBasedMatch[]> callback)
         {
-            TurnBasedMatch[] matches = PlayGamesStore.Update(state =>
+            TurnBasedMatch[] matches = PlayGamesStore.Read(state =>
                 state.Joined(platform.PlayerId).Select(m => PlayGamesStore.ToMatch(m, platform.PlayerId)).ToArray());
             PlayGamesHelper.Queue(() => callback(matches));
         }
 
         public void GetAllInvitations(Action<Invitation[]> callback)
         {
-            Invitation[] invitations = PlayGamesStore.Update(state =>
+            Invitation[] invitations = PlayGamesStore.Read(state =>
                 state.Invited(platform.PlayerId).Select(PlayGamesStore.ToInvitation).ToArray());
             PlayGamesHelper.Queue(() => callback(invitations));
         }
