@@ -181,10 +181,10 @@ namespace Rhombus {
                 if (!GameManager.googleController.cacheImages.ContainsKey (invitation.Inviter.Player.id)) {
                     yield return invitation.Inviter.Player.LoadImage ( );
                     // A picture that fails to load is not cached, so the next invite from the same
-                    // player tries again.
+                    // player tries again. The match list may have cached it meanwhile.
                     if (invitation.Inviter.Player.image != null) {
-                        GameManager.googleController.cacheImages.Add (invitation.Inviter.Player.id,
-                            invitation.Inviter.Player.image);
+                        GameManager.googleController.cacheImages[invitation.Inviter.Player.id] =
+                            invitation.Inviter.Player.image;
                     }
                 } else {
                     // A cached picture still waits a frame, as above: a check that ended inside
