@@ -48,6 +48,7 @@ namespace Rhombus.Tests
             Screen.dpi = 320;
             Scenes.Register();
             Call<bool>(done => bob.Authenticate(done, false));
+            Call<bool>(done => annDevice.Authenticate(done, false));
         }
 
         /// <summary>
@@ -131,7 +132,6 @@ namespace Rhombus.Tests
 
         private ISavedGameMetadata Open()
         {
-            Call<bool>(done => annDevice.Authenticate(done, false));
             return Call<ISavedGameMetadata>(done => annDevice.SavedGame.OpenWithAutomaticConflictResolution("progress",
                 DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime, (status, metadata) => done(metadata)));
         }
@@ -156,7 +156,6 @@ namespace Rhombus.Tests
         /// </summary>
         protected TurnBasedMatch BobStarts(Func<TurnBasedMatch, SaveGame> firstSave = null, bool accept = true)
         {
-            Call<bool>(done => annDevice.Authenticate(done, false));
             TurnBasedMatch match = Call<TurnBasedMatch>(done => bob.TurnBased.CreateWithInvitationScreen(1, 1, 0, (success, created) => done(created)));
             BobTurn(match, firstSave == null ? BobsSave(match, "black") : firstSave(match));
             if (accept)

@@ -267,7 +267,6 @@ namespace Rhombus.Tests
         /// </summary>
         private TurnBasedMatch AnnDeviceStarts()
         {
-            Call<bool>(done => annDevice.Authenticate(done, false));
             return Call<TurnBasedMatch>(done => annDevice.TurnBased.CreateWithInvitationScreen(1, 1, 0, (success, match) => done(match)));
         }
 
