@@ -5,9 +5,11 @@
 //   swipe NAME left|right   presses on NAME, drags across the screen and releases
 //   back                    the back key
 //   pause / resume          the game loses / regains focus
+//   offline / online        the device loses / regains its network
 //   show                    prints the screen again
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -33,6 +35,8 @@ namespace Rhombus.Example
             }) { IsBackground = true }.Start();
 
             Scenes.Register();
+            if (Environment.GetEnvironmentVariable("RHOMBUS_OFFLINE") == "1")
+                Run(new[] { "offline" });
             SceneManager.LoadScene(0);
             int shownScene = -1;
             float nextCommand = 1f;
@@ -79,6 +83,10 @@ namespace Rhombus.Example
                 case "pause":
                 case "resume":
                     Engine.Focus(command[0] == "resume");
+                    break;
+                case "offline":
+                case "online":
+                    Application.internetReachability = command[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
                     break;
             }
         }
@@ -132,7 +140,8 @@ namespace Rhombus.Example
         }
 
         /// <summary>
-        /// The scene number, then each active Text and Button in hierarchy order.
+        /// The scene number, then each active Text and Button in hierarchy order, with the colour
+        /// that carries its state, the sliding menu's state, the big shield and, in scene 6, the board.
         /// </summary>
         public static void Print()
         {
@@ -141,10 +150,50 @@ namespace Rhombus.Example
             {
                 Text text = go.GetComponent<Text>();
                 if (text != null && text.enabled)
-                    Console.WriteLine("  " + go.name + ": " + text.text.Replace("\r\n", " / ").Replace("\n", " / "));
+                    Console.WriteLine("  " + go.name + ": " + (text.text ?? "").Replace("\r\n", " / ").Replace("\n", " / ") + ColourName(go.transform.parent));
                 if (go.GetComponent<Button>() != null)
-                    Console.WriteLine("  [" + go.name + "]");
+                    Console.WriteLine("  [" + go.name + "]" + ColourName(go.transform) + (go == ButtonDrag.openObject ? " (slid open)" : ""));
+                if (go.GetComponent<SlidingMenuScript>() != null)
+                    Console.WriteLine("  MenuPanel: " + (go.GetComponent<SlidingMenuScript>().isOpen ? "open" : "closed"));
+                if (go.name == "MainShield")
+                    Console.WriteLine("  MainShield: Shape/" + SpriteName(go.transform) + ", Imprint/" + SpriteName(go.transform.Find("Imprint")) + ", Emblem/" + SpriteName(go.transform.Find("Emblem")));
             }
+            if (SceneManager.GetActiveScene().buildIndex == 6)
+                PrintBoard();
+        }
+
+        /// <summary>
+        /// Rows A to H, columns 1 to 8: a pawn as its colour's letter and its number for tap (lower
+        /// case when selected), a tile the selected pawn may move to as ++, an empty tile as ..
+        /// </summary>
+        private static void PrintBoard()
+        {
+            var cells = new Dictionary<string, string>();
+            var counts = new Dictionary<string, int>();
+            foreach (Pawn pawn in Engine.ActiveObjects().Select(go => go.GetComponent<Pawn>()).Where(pawn => pawn != null))
+            {
+                counts[pawn.name] = counts.GetValueOrDefault(pawn.name) + 1;
+                string letter = pawn.name.Substring(0, 1);
+                cells[pawn.tile.name] = (pawn.isSelected ? letter : letter.ToUpper()) + counts[pawn.name];
+            }
+            foreach (Tile tile in Engine.ActiveObjects().Select(go => go.GetComponent<Tile>()).Where(tile => tile != null && tile.clickable))
+                cells.TryAdd(tile.name, "++");
+            for (char row = 'A'; row <= 'H'; row++)
+                Console.WriteLine("  " + row + "  " + string.Join(" ", Enumerable.Range(1, 8).Select(column => cells.GetValueOrDefault(row.ToString() + column, "..").PadRight(3))).TrimEnd());
+        }
+
+        private static string ColourName(Transform transform)
+        {
+            Image image = transform == null ? null : transform.GetComponent<Image>();
+            if (image == null)
+                return "";
+            return image.color.Equals(Color.green) ? " (green)" : image.color.Equals(Color.yellow) ? " (yellow)" : image.color.Equals(Color.red) ? " (red)" : "";
+        }
+
+        private static string SpriteName(Transform layer)
+        {
+            Image image = layer.GetComponent<Image>();
+            return image.enabled && image.sprite != null ? image.sprite.name : "none";
         }
     }
 }

@@ -44,7 +44,7 @@ namespace Rhombus.Example
             retry.SetActive(false);
 
             var manager = new GameObject("GameManager", typeof(GameManager)).GetComponent<GameManager>();
-            manager.debug = false;
+            manager.debug = Environment.GetEnvironmentVariable("RHOMBUS_DEBUG") == "1";
             manager.textDebug = Label("DebugText", canvas, "");
             manager.invitePanel = InvitePanel();
         }
