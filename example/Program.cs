@@ -150,7 +150,7 @@ namespace Rhombus.Example
             {
                 Text text = go.GetComponent<Text>();
                 if (text != null && text.enabled)
-                    Console.WriteLine("  " + go.name + ": " + (text.text ?? "").Replace("\r\n", " / ").Replace("\n", " / ") + ColourName(go.transform.parent));
+                    Console.WriteLine("  " + go.name + ": " + text.text.Replace("\r\n", " / ").Replace("\n", " / ") + ColourName(go.transform.parent));
                 if (go.GetComponent<Button>() != null)
                     Console.WriteLine("  [" + go.name + "]" + ColourName(go.transform) + (go == ButtonDrag.openObject ? " (slid open)" : ""));
                 if (go.GetComponent<SlidingMenuScript>() != null)

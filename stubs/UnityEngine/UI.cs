@@ -114,7 +114,16 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = "";
+        private string content = "";
+
+        /// <summary>
+        /// The shown text; null is kept as an empty text, as the engine does.
+        /// </summary>
+        public string text
+        {
+            get { return content; }
+            set { content = value ?? ""; }
+        }
     }
 
     public class Image : Graphic
