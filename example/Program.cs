@@ -6,6 +6,7 @@
 //   back                    the back key
 //   pause / resume          the game loses / regains focus
 //   offline / online        the device loses / regains its network
+//   signin fail|ok          from then on the Play Games sign-in fails / succeeds
 //   show                    prints the screen again
 using System;
 using System.Collections.Concurrent;
@@ -87,6 +88,9 @@ namespace Rhombus.Example
                 case "offline":
                 case "online":
                     Application.internetReachability = command[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                    break;
+                case "signin" when command.Length > 1:
+                    GooglePlayGames.PlayGamesSettings.SignInFails = command[1] == "fail";
                     break;
             }
         }
