@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 /// <summary>
@@ -20,7 +23,7 @@ namespace Rhombus
                 {
                     stream.Write(data, 0, data.Length);
                     stream.Position = 0;
-                    object returndata = new BinaryFormatter().Deserialize(stream);
+                    object returndata = new BinaryFormatter { Binder = new SaveTypesBinder() }.Deserialize(stream);
                     return returndata as T;
                 }
             }
@@ -46,6 +49,24 @@ namespace Rhombus
             catch
             {
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// Binds only the types that the saves hold, so that data altered outside the game makes
+        /// no other type.
+        /// </summary>
+        private class SaveTypesBinder : SerializationBinder
+        {
+            private static readonly Type[] saveTypes = { typeof(SaveGame), typeof(savePawn), typeof(List<savePawn>),
+                typeof(SaveProgressCloud), typeof(List<string>), typeof(PlayerShield) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (Array.IndexOf(saveTypes, type) < 0)
+                    throw new SerializationException("Not a save type: " + typeName);
+                return type;
             }
         }
     }
