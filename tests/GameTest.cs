@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -29,6 +30,7 @@ namespace Rhombus.Tests
         private readonly string store = Path.Combine(Path.GetTempPath(), "rhombus-test-" + Guid.NewGuid());
         protected readonly PlayGamesPlatform bob = new PlayGamesPlatform("bob", "Bob");
         protected readonly PlayGamesPlatform annDevice = new PlayGamesPlatform("ann", "Ann");
+        private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
         protected GameTest()
         {
@@ -56,6 +58,7 @@ namespace Rhombus.Tests
         /// </summary>
         public void Dispose()
         {
+            CultureInfo.CurrentCulture = culture;
             Directory.Delete(store, true);
             Assert.Empty(Engine.Errors);
         }

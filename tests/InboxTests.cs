@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -255,7 +256,7 @@ namespace Rhombus.Tests
             TurnBasedMatch match = minutes < 0 ? AnnDeviceStarts() : BobStarts(m =>
             {
                 SaveGame save = BobsSave(m, "black");
-                save.lastMoveDateTime = DateTime.Now.AddMinutes(-minutes).ToString();
+                save.lastMoveDateTime = DateTime.Now.AddMinutes(-minutes).ToString(CultureInfo.InvariantCulture);
                 return save;
             });
             Start();

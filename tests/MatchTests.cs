@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine;
@@ -45,6 +46,7 @@ namespace Rhombus.Tests
         [Fact]
         public void AMoveHighlightsFreeNeighboursThenPassesTheTurnWithTheSave()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
             OpenNewMatch();
 
             Tap("white", 4);
@@ -59,6 +61,15 @@ namespace Rhombus.Tests
             Assert.Equal(TurnBasedMatch.MatchTurnStatus.MyTurn, bobs.TurnStatus);
             Assert.Contains("Bob's Turn", TextOf("InfoGamePanel"));
             Assert.Equal(Color.yellow, Active("PlayerInfoPanel").GetComponent<Image>().color);
+
+            // The times written under one culture read back under another.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Tap("Info");
+            Assert.Contains("time past 0 Minute(s)", TextOf("Details"));
+            Input.PressKey(KeyCode.Escape);
+            RunUntil(() => Scene == 2);
+            Frames(2);
+            Assert.Contains("Time past: 0 Minute(s)", Active("match_" + bobs.MatchId).GetComponentInChildren<Text>().text);
         }
 
         [Fact]

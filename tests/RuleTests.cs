@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using GooglePlayGames.BasicApi.Multiplayer;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,9 @@ namespace Rhombus.Tests
         {
             var position = new Vector3(450, -50.5f, 0);
 
+            Assert.Equal(position, Util.Vector3FromString(position.ToString()));
+            // A device whose culture writes decimal commas reads it the same.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Assert.Equal(position, Util.Vector3FromString(position.ToString()));
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using GooglePlayGames.BasicApi.Multiplayer;
@@ -262,7 +263,7 @@ namespace Rhombus
             text = text + "Turn count " + loadGame.turncount + "\r\n";
             if (!String.IsNullOrEmpty(loadGame.lastMoveDateTime))
             {
-                DateTime lastMove = DateTime.Parse(loadGame.lastMoveDateTime);
+                DateTime lastMove = DateTime.Parse(loadGame.lastMoveDateTime, CultureInfo.InvariantCulture);
                 TimeSpan timeSpan = DateTime.Now - lastMove;
 
                 string timeText = Mathf.FloorToInt((int)timeSpan.TotalMinutes) + " Minute(s)";
@@ -296,7 +297,7 @@ namespace Rhombus
             text = text + "Created by " + Util.GetParticipantName(match, loadGame.creator);
             if (!String.IsNullOrEmpty(loadGame.startDateTime))
             {
-                text = text + " on " + DateTime.Parse(loadGame.startDateTime).ToString("HH:mm dd-MM-yyyy");
+                text = text + " on " + DateTime.Parse(loadGame.startDateTime, CultureInfo.InvariantCulture).ToString("HH:mm dd-MM-yyyy");
             }
             else
             {
@@ -313,8 +314,8 @@ namespace Rhombus
             loadGame.creator = match.Self.Player.id;
             loadGame.matchId = match.MatchId;
             loadGame.white = match.SelfParticipantId;
-            loadGame.startDateTime = DateTime.Now.ToString();
-            loadGame.lastMoveDateTime = DateTime.Now.ToString();
+            loadGame.startDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
+            loadGame.lastMoveDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
             loadGame.pawns = new List<savePawn>();
             loadGame.whiteShield = GameManager.googleController.saveProgressCloud.playerShield;
             loadGame.blackShield = new PlayerShield();

@@ -2,6 +2,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi.Multiplayer;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -107,8 +108,8 @@ namespace Rhombus {
                             loadGame.creator = match.Self.Player.id;
                             loadGame.matchId = match.MatchId;
                             loadGame.white = match.SelfParticipantId;
-                            loadGame.startDateTime = DateTime.Now.ToString();
-                            loadGame.lastMoveDateTime = DateTime.Now.ToString();
+                            loadGame.startDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
+                            loadGame.lastMoveDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
                             loadGame.pawns = new List<savePawn>();
                             loadGame.whiteShield = GameManager.googleController.saveProgressCloud.playerShield;
                             loadGame.blackShield = new PlayerShield();
@@ -257,8 +258,8 @@ namespace Rhombus {
                         loadGame.creator = match.Self.Player.id;
                         loadGame.matchId = match.MatchId;
                         loadGame.white = match.SelfParticipantId;
-                        loadGame.startDateTime = DateTime.Now.ToString();
-                        loadGame.lastMoveDateTime = DateTime.Now.ToString();
+                        loadGame.startDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
+                        loadGame.lastMoveDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
                         loadGame.pawns = new List<savePawn>();
                         loadGame.whiteShield = GameManager.googleController.saveProgressCloud.playerShield;
                         loadGame.blackShield = new PlayerShield();
@@ -310,10 +311,9 @@ namespace Rhombus {
                     }
                     matctText += "Turn(s): " + save.turncount + "\r\n";
                     if (!string.IsNullOrEmpty(save.lastMoveDateTime)) {
-                        // DateTime.Parse uses the current culture, so a string written by
-                        // DateTime.Now.ToString on a device with a different culture may fail to
-                        // parse here.
-                        DateTime lastMoveDateTimeDt = DateTime.Parse(save.lastMoveDateTime);
+                        // Written in the invariant culture on every device, so it is read back
+                        // in the same one.
+                        DateTime lastMoveDateTimeDt = DateTime.Parse(save.lastMoveDateTime, CultureInfo.InvariantCulture);
                         TimeSpan timespan = DateTime.Now - lastMoveDateTimeDt;
                         // Later checks take precedence: days overwrite hours. For example, 2 days
                         // 3 hours shows "2 Day(s)", 5 hours "5 Hour(s)". 45 minutes stays "45
@@ -343,7 +343,7 @@ namespace Rhombus {
                     }
                     if (!string.IsNullOrEmpty(save.startDateTime)) {
                         // The creation time is shown as hours:minutes:seconds day-month-year.
-                        matctText += "Created on:\r\n" + DateTime.Parse(save.startDateTime).ToString("HH:mm:ss dd-MM-yyyy");
+                        matctText += "Created on:\r\n" + DateTime.Parse(save.startDateTime, CultureInfo.InvariantCulture).ToString("HH:mm:ss dd-MM-yyyy");
                     } else {
                         matctText += "Created on:\r\n" + DateTime.Now.ToString("HH:mm:ss dd-MM-yyyy");
                     }

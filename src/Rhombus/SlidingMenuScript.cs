@@ -1,5 +1,6 @@
 using GooglePlayGames.BasicApi.Multiplayer;
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -176,8 +177,8 @@ namespace Rhombus
                     loadGame.creator = match.Self.Player.id;
                     loadGame.matchId = match.MatchId;
                     loadGame.white = match.SelfParticipantId;
-                    loadGame.startDateTime = DateTime.Now.ToString();
-                    loadGame.lastMoveDateTime = DateTime.Now.ToString();
+                    loadGame.startDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
+                    loadGame.lastMoveDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
 
                     loadGame.pawns = new System.Collections.Generic.List<savePawn>();
 

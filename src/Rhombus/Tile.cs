@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using System;
+using System.Globalization;
 
 namespace Rhombus
 {
@@ -135,7 +136,7 @@ namespace Rhombus
                         GameController.loadGame.pawns.Add(new savePawn(pawn.name, pawn.tile.name, pawn.gameObject.transform.localPosition.ToString(), pawn.isOnEndTile));
                     }
 
-                    GameController.loadGame.lastMoveDateTime = DateTime.Now.ToString();
+                    GameController.loadGame.lastMoveDateTime = DateTime.Now.ToString(CultureInfo.InvariantCulture);
                     // Recounts the finish counters from the board and ends the game at ten.
                     GameController.Instance.UpdatePawns();
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using GooglePlayGames.BasicApi.Multiplayer;
 using GooglePlayGames.BasicApi;
@@ -80,12 +81,12 @@ namespace Rhombus
         public static Vector3 Vector3FromString(string Vector3string)
         {
             // Expects the "(x, y, z)" form: drops the first and last characters and splits on
-            // commas. "(1.0, 2.0, 0.0)" gives (1, 2, 0). float.Parse uses the current culture, and
-            // fewer than three parts throws.
+            // commas. "(1.0, 2.0, 0.0)" gives (1, 2, 0). The numbers are in the invariant culture, as
+            // Vector3.ToString writes them, and fewer than three parts throws.
             string[] p = Vector3string.Substring(1, Vector3string.Length - 2).Split(',');
-            float px = float.Parse(p[0]);
-            float py = float.Parse(p[1]);
-            float pz = float.Parse(p[2]);
+            float px = float.Parse(p[0], CultureInfo.InvariantCulture);
+            float py = float.Parse(p[1], CultureInfo.InvariantCulture);
+            float pz = float.Parse(p[2], CultureInfo.InvariantCulture);
             Vector3 mVector3 = new Vector3(px, py, pz);
             return mVector3;
         }
