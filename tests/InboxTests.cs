@@ -155,6 +155,14 @@ namespace Rhombus.Tests
             SceneManager.LoadScene(0);
             RunUntil(() => Scene == 6);
             Assert.Equal(match.MatchId, GameController.match.MatchId);
+
+            // One withdrawn before the accept opens nothing.
+            TurnBasedMatch withdrawn = BobStarts(accept: false);
+            Invitation invitation = Call<Invitation[]>(done => annDevice.TurnBased.GetAllInvitations(done)).Single(i => i.InvitationId == withdrawn.MatchId);
+            Assert.True(Call<bool>(done => bob.TurnBased.Cancel(withdrawn, done)));
+            GoogleController.inviteController.HandleInvitation(invitation, true);
+            Frames(2);
+            Assert.Equal(match.MatchId, GameController.match.MatchId);
         }
 
         [Fact]
@@ -167,6 +175,19 @@ namespace Rhombus.Tests
             Assert.True(menu.isOpen);
             Program.Swipe(panel, 300);
             Assert.False(menu.isOpen);
+
+            // A menu left open with the finger on it, through the new match, gets no later swipes.
+            Program.Swipe(panel, -300);
+            panel.GetComponent<EventTrigger>().OnPointerEnter(new PointerEventData());
+            Tap("NewMatch");
+            RunUntil(() => Scene == 6);
+            Back();
+            RunUntil(() => Scene == 2);
+            Frames(2);
+            panel = Program.Find("MenuPanel", 1);
+            Program.Swipe(panel, -300);
+            Program.Swipe(panel, 300);
+            Assert.False(panel.GetComponent<SlidingMenuScript>().isOpen);
         }
 
         [Fact]

@@ -36,10 +36,12 @@ namespace Rhombus {
 
             if (shouldAutoAccept) {
                 // Auto-accepted invites skip the queue and the panel and go straight to match
-                // handling with auto launch.
+                // handling with auto launch, once the accept has worked.
                 GoogleController.matchController.AcceptInvitation (invitation, (bool _success,
                     TurnBasedMatch match) => {
-                    GoogleController.matchController.HandleMatches (match, true);
+                    if (_success) {
+                        GoogleController.matchController.HandleMatches (match, true);
+                    }
                 });
             } else {
                 // add the invite to the list of invites
@@ -98,8 +100,8 @@ namespace Rhombus {
 
                                         openInvitePanel = null;
 
-                                        // check if the scene is current testScene
-                                        if (GameManager.Instance.currentScene == 2) {
+                                        // check if the accept worked and the scene is current testScene
+                                        if (_success && GameManager.Instance.currentScene == 2) {
                                             // The inviter's picture is reused under the match id,
                                             // so the inbox can look the picture up by match.
                                             if (GameManager.googleController.cacheImages.ContainsKey (invitation.Inviter
