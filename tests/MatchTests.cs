@@ -136,6 +136,13 @@ namespace Rhombus.Tests
 
             Assert.Equal(1, Google.saveProgressCloud.totalLoseCount);
             Assert.Equal(new[] { 1, 1 }, Steps(GPGSIds.achievement_losing, GPGSIds.achievement_perfect_loser));
+
+            // Resuming after the match has left the list keeps the board.
+            Engine.Focus(false);
+            Assert.True(Call<bool>(done => annDevice.TurnBased.Leave(bobs, done)));
+            Engine.Focus(true);
+            Frames(10);
+            Assert.Equal(bobs.MatchId, GameController.match.MatchId);
         }
 
         [Fact]

@@ -41,6 +41,12 @@ namespace Rhombus.Tests
             Assert.True(GameManager.Instance.authenticated);
             Assert.NotNull(GameManager.adMobController);
             RunUntil(() => Scene == scene);
+
+            // A scene with a second GameManager keeps the signed-in one.
+            GoogleController signedIn = Google;
+            SceneManager.LoadScene(1);
+            Frames(2);
+            Assert.Same(signedIn, Google);
         }
 
         [Fact]
@@ -66,6 +72,8 @@ namespace Rhombus.Tests
             SceneManager.LoadScene(0);
             RunUntil(() => Active("LoginFailRetry") != null);
             Assert.Null(Google);
+            Engine.Focus(false);
+            Engine.Focus(true);
 
             Tap("Retry");
             Assert.NotNull(Active("LoginFailRetry"));

@@ -44,7 +44,10 @@ namespace Rhombus
 	        if (_Instance == null)
 				_Instance = this;
 			else if (_Instance != this)
+			{
 				Destroy(gameObject);
+				return;
+			}
 
 	        DontDestroyOnLoad(this);
 
@@ -201,7 +204,7 @@ namespace Rhombus
 
 		public static void LoadScene(string scene, System.Action<bool> action = null)
 		{
-			SceneController.sceneToLoad = SceneManager.GetSceneByName(scene).buildIndex;
+			SceneController.sceneToLoad = SceneUtility.GetBuildIndexByScenePath(scene);
 			SceneController.LoadScene(action);
 		}
 
@@ -307,7 +310,7 @@ namespace Rhombus
 					}
 					else 
 					{
-						if(GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated())
+						if(!GooglePlayGames.PlayGamesPlatform.Instance.IsAuthenticated())
 						{
 							Log ("Not Authenticated");
 						}
@@ -385,6 +388,10 @@ namespace Rhombus
 			
 		private void OnApplicationFocus(bool focus)
 		{
+			// Offline, the controllers are not created yet and there is nothing to refresh.
+			if (googleController == null)
+				return;
+
 			if (focus)
 			{
 				// While a match is in progress, resuming the app triggers no refresh and the
@@ -420,9 +427,9 @@ namespace Rhombus
 							}
 
 							// In scene 6 the open match is swapped for its refreshed copy, found
-							// by id. The loaded save replaces the current one only when it is a
-							// different object.
-							if(currentScene == 6 && GameController.match != null)
+							// by id; a match no longer on the list is left as it is. The loaded
+							// save replaces the current one only when it is a different object.
+							if(currentScene == 6 && GameController.match != null && googleController.matches.Any(x => x.MatchId == GameController.match.MatchId))
 							{
 								GameController.match = googleController.matches.SingleOrDefault(x => x.MatchId == GameController.match.MatchId);
 

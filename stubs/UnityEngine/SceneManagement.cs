@@ -35,13 +35,16 @@ namespace UnityEngine.SceneManagement
         {
             return Engine.ActiveScene();
         }
+    }
 
+    public static class SceneUtility
+    {
         /// <summary>
-        /// Any registered scene, loaded or not.
+        /// The build index of the registered scene of that name, loaded or not; -1 if there is none.
         /// </summary>
-        public static Scene GetSceneByName(string name)
+        public static int GetBuildIndexByScenePath(string scenePath)
         {
-            return Engine.SceneByName(name);
+            return Engine.BuildIndexByName(scenePath);
         }
     }
 }
