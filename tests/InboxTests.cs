@@ -9,6 +9,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi.Multiplayer;
 using Rhombus.Example;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -144,6 +145,14 @@ namespace Rhombus.Tests
             Assert.Empty(Invites());
             Assert.Null(Row(second));
             Assert.Equal(Complete, BobsMatch(second.MatchId).TurnStatus);
+
+            // An invitation withdrawn before it is accepted goes without a row.
+            TurnBasedMatch withdrawn = BobStarts(accept: false);
+            RunUntil(() => Active("Invite_" + withdrawn.MatchId) != null);
+            Assert.True(Call<bool>(done => bob.TurnBased.Cancel(withdrawn, done)));
+            Tap("Accept");
+            RunUntil(() => Invites().Count == 0);
+            Assert.Null(Row(withdrawn));
         }
 
         [Fact]

@@ -45,6 +45,12 @@ namespace Rhombus
             SwipeDetector.Swipe -= SwipeDetector_Swipe;
         }
 
+        // A scene left by any other way than LoadScene above unloads here.
+        void OnDestroy()
+        {
+            UnLoad();
+        }
+
         void SwipeDetector_Swipe(SwipeDetector.SwipeDirection direction)
         {
             if (direction == SwipeDetector.SwipeDirection.Right)

@@ -248,6 +248,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Plays named states of one second each: the normalized time grows with game time and speed.
+    /// As in the engine, a destroyed one throws when it is used.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -263,6 +264,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (destroyed)
+                throw new InvalidOperationException("The Animator has been destroyed but is still used.");
             return new AnimatorStateInfo { normalizedTime = startNormalizedTime + (Time.time - startTime) * speed };
         }
     }
