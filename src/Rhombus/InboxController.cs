@@ -359,8 +359,8 @@ namespace Rhombus {
             return matctText;
         }
         /// <summary>
-        /// Destroy takes effect at the end of the frame, so the old rows still count in childCount
-        /// below. The no-games check after the rebuild therefore sees the old children too.
+        /// Destroy takes effect at the end of the frame, so the old rows still count in childCount;
+        /// the no-games check after the rebuild reads the match list instead.
         /// </summary>
         public void ReloadInbox() {
             for (int i = 0; i < InboxPanel.childCount; i++) {
@@ -374,7 +374,7 @@ namespace Rhombus {
 
                 });
             }
-            if (InboxPanel.childCount == 0) {
+            if (GameManager.googleController.matches.Length == 0) {
                 noGamesPanel.gameObject.SetActive(true);
             }
         }
@@ -449,7 +449,7 @@ namespace Rhombus {
                             cacheSaveGames.Remove(match.MatchId);
                         }
                         // If finishing fails, the code falls back to cancel, then to leaving:
-                        // during the opponent's turn it leaves with the opponent as next
+                        // during the player's own turn it leaves with the opponent as next
                         // participant, otherwise it leaves normally.
                         PlayGamesPlatform.Instance.TurnBased.Finish(match, data, matchResult, (finish) => {
                             if (finish) {
@@ -472,7 +472,7 @@ namespace Rhombus {
                                         if (childCount == 0) {
                                             noGamesPanel.gameObject.SetActive(true);
                                         }
-                                    } else if (match.TurnStatus != TurnBasedMatch.MatchTurnStatus.MyTurn) {
+                                    } else if (match.TurnStatus != TurnBasedMatch.MatchTurnStatus.TheirTurn) {
                                         PlayGamesPlatform.Instance.TurnBased.LeaveDuringTurn(match, Util.GetOpponent(match).ParticipantId, (leaveDuring) => {
                                             if (leaveDuring) {
                                                 Destroy(GameObject.Find("match_" + match.MatchId));
@@ -485,7 +485,7 @@ namespace Rhombus {
                                                 }
                                             }
                                         });
-                                    } else if (match.TurnStatus != TurnBasedMatch.MatchTurnStatus.TheirTurn) {
+                                    } else if (match.TurnStatus != TurnBasedMatch.MatchTurnStatus.MyTurn) {
                                         PlayGamesPlatform.Instance.TurnBased.Leave(match, (leave) => {
                                             if (leave) {
                                                 Destroy(GameObject.Find("match_" + match.MatchId));
