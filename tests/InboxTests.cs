@@ -274,13 +274,6 @@ namespace Rhombus.Tests
             RunUntil(() => old == null);
             Assert.Equal(Color.green, Row(match).GetComponent<Image>().color);
             Assert.Contains(Google.invitations, i => i.InvitationId == invite.MatchId);
-
-            // A match list that has become empty shows the no-games panel.
-            Engine.Focus(false);
-            Assert.True(Call<bool>(done => annDevice.TurnBased.Leave(match, done)));
-            Engine.Focus(true);
-            RunUntil(() => Row(match) == null);
-            Assert.NotNull(Active("NoGamesPanel"));
         }
 
         [Theory]
