@@ -490,11 +490,11 @@ namespace Rhombus
 
                 if (scenePawns.GetChild(i).name == "black")
                 {
-                    scenePawns.GetChild(i).GetComponent<Image>().color = (Color32)new Color32(50, 50, 200, 255);
+                    scenePawns.GetChild(i).GetComponent<Image>().color = new Color32(50, 50, 200, 255);
                 }
                 else
                 {
-                    scenePawns.GetChild(i).GetComponent<Image>().color = (Color32)new Color32(163, 18, 18, 255);
+                    scenePawns.GetChild(i).GetComponent<Image>().color = new Color32(163, 18, 18, 255);
                 }
                 scenePawns.GetChild(i).localScale = new Vector3(-1, -1, 1);
             }

@@ -99,7 +99,7 @@ namespace Rhombus
 
             for (int i = 0; i < Shapes.Length; i++)
             {
-                Button NewButton = Instantiate(buttonShape, scrollViewShape) as Button;
+                Button NewButton = Instantiate(buttonShape, scrollViewShape);
 
                 NewButton.name = "Shape_" + Shapes[i].name;
                 NewButton.GetComponent<Image>().sprite = Shapes[i];
@@ -120,7 +120,7 @@ namespace Rhombus
 
             for (int i = 0; i < Imprints.Length; i++)
             {
-                Button NewButton = Instantiate(buttonImprint, scrollViewImprint) as Button;
+                Button NewButton = Instantiate(buttonImprint, scrollViewImprint);
 
                 NewButton.name = "Imprint_" + Imprints[i].name;
                 NewButton.GetComponent<Image>().sprite = Imprints[i];
@@ -145,7 +145,7 @@ namespace Rhombus
 
             for (int i = 0; i < Emblems.Length; i++)
             {
-                Button NewButton = Instantiate(buttonEmblem, scrollViewEmblem) as Button;
+                Button NewButton = Instantiate(buttonEmblem, scrollViewEmblem);
 
                 NewButton.name = "Emblem_" + Emblems[i].name;
                 NewButton.GetComponentInChildren<Image>().sprite = Emblems[i];

@@ -37,7 +37,7 @@ namespace Rhombus
             {
                 isMouseDown = false;
                 secondPressPos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-                currentSwipe = (Vector2)new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
+                currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
                 DoEndPhase();
             }
 
@@ -56,7 +56,7 @@ namespace Rhombus
                 if (t.phase == TouchPhase.Moved || t.phase == TouchPhase.Ended)
                 {
                     secondPressPos = new Vector2(t.position.x, t.position.y);
-                    currentSwipe = (Vector2)new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
+                    currentSwipe = new Vector3(secondPressPos.x - firstPressPos.x, secondPressPos.y - firstPressPos.y);
                     DoEndPhase();
                 }
             }

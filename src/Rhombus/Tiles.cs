@@ -131,7 +131,7 @@ namespace Rhombus
             char firstChar = isCaps ? 'a' : 'A';
             // Bijective base 26: 0 gives "A", 25 gives "Z", 26 gives "AA".
             for (; number >= 0; number /= 26, --number)
-                alphaLetter = (char)((int)firstChar + (number % 26)) + alphaLetter;
+                alphaLetter = (char)(firstChar + (number % 26)) + alphaLetter;
 
             // With the default arguments the result is always upper case.
             return toUpper ? alphaLetter.ToUpper() : alphaLetter.ToLower();
