@@ -243,9 +243,7 @@ namespace Rhombus
             }
 
             Participant opponent = Util.GetOpponent(match);
-            string text = opponent.DisplayName;
-            string oppName = text;
-            text = "Playing against " + text;
+            string text = "Playing against " + opponent.DisplayName;
             if ((loadGame.white == match.SelfParticipantId && loadGame.onturn == "white") ||
                 (loadGame.white != match.SelfParticipantId && loadGame.onturn == "black"))
             {
@@ -254,7 +252,7 @@ namespace Rhombus
             if ((loadGame.white == match.SelfParticipantId && loadGame.onturn == "black") ||
                 (loadGame.white != match.SelfParticipantId && loadGame.onturn == "white"))
             {
-                text = text + "\r\nState: " + oppName + "'s Turn\r\n";
+                text = text + "\r\nState: " + opponent.DisplayName + "'s Turn\r\n";
             }
             if (loadGame.gameEnded || match.TurnStatus == TurnBasedMatch.MatchTurnStatus.Complete)
             {

@@ -288,12 +288,11 @@ namespace Rhombus {
             // The name starts with the opponent's display name, and each state line adds its own
             // blank line.
             string matctText = opponent.DisplayName;
-            string opponentName = matctText;
             if (match.TurnStatus == TurnBasedMatch.MatchTurnStatus.MyTurn) {
                 matctText += "\r\nState: My Turn\r\n";
             }
             if (match.TurnStatus == TurnBasedMatch.MatchTurnStatus.TheirTurn) {
-                matctText += "\r\nState: " + opponentName + "'s Turn\r\n";
+                matctText += "\r\nState: " + opponent.DisplayName + "'s Turn\r\n";
             }
             if (match.TurnStatus == TurnBasedMatch.MatchTurnStatus.Complete) {
                 matctText += "\r\nState: Finished\r\n";

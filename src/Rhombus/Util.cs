@@ -58,8 +58,8 @@ namespace Rhombus
 
         public static string GetName(TurnBasedMatch match)
         {
-            Participant name = match.Self;
-            return (name == null) ? "(anonymous)" : name.DisplayName;
+            Participant self = match.Self;
+            return (self == null) ? "(anonymous)" : self.DisplayName;
         }
 
         /// <summary>
@@ -87,8 +87,7 @@ namespace Rhombus
             float px = float.Parse(p[0], CultureInfo.InvariantCulture);
             float py = float.Parse(p[1], CultureInfo.InvariantCulture);
             float pz = float.Parse(p[2], CultureInfo.InvariantCulture);
-            Vector3 mVector3 = new Vector3(px, py, pz);
-            return mVector3;
+            return new Vector3(px, py, pz);
         }
     }
 }
