@@ -45,7 +45,7 @@ namespace Rhombus
             SwipeDetector.Swipe -= SwipeDetector_Swipe;
         }
 
-        // A scene left by any other way than LoadScene above unloads here.
+        // A scene left by any other way than LoadScene below unloads here.
         void OnDestroy()
         {
             UnLoad();
